@@ -38,7 +38,7 @@ namespace SelvoRo.Audio
             using (PoolableDictionary<string, float>.Pool(out Dictionary<string, float> sfxParams))
             {
                 SetupParameters(sfxParams);
-                _player.Play(audioEvent, customParams: sfxParams);
+                _player.Play(audioEvent, parameters: sfxParams);
             }
         }
 
