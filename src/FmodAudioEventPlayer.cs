@@ -23,9 +23,9 @@ namespace SelvoRo.Audio
 			_emitter.EventInstance.clearHandle();
 			
 			_emitter.EventReference = eventReference;
-			_emitter.EventInstance.SetUp(context);
 			_emitter.Lookup();
 			_emitter.Play();
+			_emitter.EventInstance.SetUp(context);
 
 			// The unity-null check ends the wait if the emitter is destroyed mid-play.
 			while (!_emitter.SafeIsUnityNull() && _emitter.IsPlaying())

@@ -17,6 +17,7 @@ namespace Tests
 
 			var sound = Assert.Single(StandInBank.Played);
 			Assert.Equal("sfx/jump", sound.Path);
+			Assert.Equal(new Vector3(2, 3, -10), sound.Position);
 		}
 	}
 }
