@@ -118,11 +118,6 @@ namespace SelvoRo.Audio
 			if (audioEvent.IsNull() || DisableAudio)
 				yield break;
 
-			Log(audioEvent);
-
-			if (audioEvent.ToStop.IsNotNull())
-				Stop(audioEvent.ToStop);
-
 			// Unlike Play, this path passes no camera offset, so positional events sound at the
 			// raw transform or world position.
 			IAudioEventPlayer eventPlayer;
@@ -142,8 +137,7 @@ namespace SelvoRo.Audio
 				worldPosition = world
 			};
 
-			// Logging and ToStop run again inside the private routine, so a ToStop event is
-			// stopped twice and the event is logged twice on this path.
+			// Logging and ToStop run inside the private routine, after the delay.
 			yield return PlayRoutine(context);
 			
 		}
@@ -205,10 +199,8 @@ namespace SelvoRo.Audio
 		{
 			if (eventPlayer != null)
 			{
+				// The coroutine playing on this player calls Free when its wait loop ends.
 				eventPlayer.Stop();
-				// The coroutine playing on this player will later also call Free when its wait
-				// loop ends.
-				Free(eventPlayer);
 			}
 		}
 
@@ -219,9 +211,12 @@ namespace SelvoRo.Audio
 		
 		public IDisposable LockScope()
 		{
+			// Locking is undone only when this call actually changed the state, so an already
+			// locked player stays locked afterwards.
+			if (DisableAudio)
+				return DisposableDummy.Instance;
+
 			DisableAudio = true;
-			// Locks do not nest: disposing the scope always unlocks, even if the audio was already
-			// locked before the scope began.
 			return new SLock(this);
 		}
 
@@ -254,10 +249,17 @@ namespace SelvoRo.Audio
 			if (audioEvent.IsNull() || DisableAudio || eventPlayer == null )
 				yield break;
 
-			// The lock is tested before the delay and not after it, so a sound queued before
-			// Lock() still plays once the delay ends.
+			// The lock is tested again after the delay, so a sound queued before Lock() stays
+			// silent; its player and dictionary still go back.
 			if (delay > 0f)
 				yield return new RentetorWaitForSeconds(delay);
+
+			if (DisableAudio)
+			{
+				Free(eventPlayer);
+				context.parameters.Free();
+				yield break;
+			}
 			
 			Log(audioEvent);
 
@@ -268,7 +270,7 @@ namespace SelvoRo.Audio
 
 			Free(eventPlayer);
 			
-			// Freed only when the routine runs to completion. An early yield break above, or a
+			// Freed only here or when locked after the delay. The first yield break above, or a
 			// stopped coroutine, leaves both the player and the dictionary unreturned.
 			context.parameters.Free();
 		}

@@ -66,7 +66,7 @@ namespace SelvoRo.Audio
 			// The handle is cleared at once, so IsPlaying reads stopped even while a fade-out is
 			// still audible.
 			CurrentEvent.stop(STOP_MODE.ALLOWFADEOUT);
-			CurrentEvent.clearHandle();
+			_fmodEvent.clearHandle();
 		}
 
 

@@ -78,6 +78,10 @@ namespace Tests
 
 			scene.Player.SafeStop(player);
 			Assert.Empty(Scene.Playing("sfx/other"));
+
+			var late = scene.Player.Play(other, 0.5f);
+			Scene.Frames();
+			Assert.NotSame(late, scene.Player.Play(other));
 		}
 
 		[Fact]

@@ -106,13 +106,19 @@ namespace Tests
 		public void PlayAudioProviderTransitionWaitsForTheProvidersEvent()
 		{
 			using var scene = new Scene();
-			var provider = Scene.Asset<Provider>(("Events", new[] { Scene.Event("sfx/chest") }));
+			var loop = Scene.Event("sfx/loop", 0f);
+			var chest = Scene.With(Scene.Event("sfx/chest"), ("_toStop", loop));
+			var provider = Scene.Asset<Provider>(("Events", new[] { chest }));
 			var transition = Scene.Add<PlayAudioProviderTransition>(("_audioPlayer", scene.Player), ("_provider", provider), ("_blockFlow", true));
+			scene.Player.Play(loop);
+			scene.Player.Play(loop);
+			Scene.Frames();
 
 			var ended = Scene.Run(transition);
 			Scene.Frames(2);
 			Assert.False(ended());
 			Assert.Single(Scene.Playing("sfx/chest"));
+			Assert.Single(Scene.Playing("sfx/loop"));
 			Scene.Frames(4);
 
 			Assert.True(ended());
@@ -162,7 +168,8 @@ namespace Tests
 
 			scene.Player.Lock();
 			using (scene.Player.LockScope()) {}
-			Assert.True(Plays());
+			Assert.False(Plays());
+			scene.Player.Unlock();
 
 			using (scene.Player.UnlockScope()) {}
 			Assert.True(Plays());
