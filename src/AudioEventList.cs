@@ -20,9 +20,9 @@ namespace SelvoRo.Audio {
 
             // A linear scan rather than a key lookup, because ids are matched ignoring case while
             // the dictionary keys are case-sensitive.
-            foreach (var t in Cache) {
-                if (id.Equals(t.Key, StringComparison.OrdinalIgnoreCase)) {
-                    entry = t.Value;
+            foreach (var pair in Cache) {
+                if (id.Equals(pair.Key, StringComparison.OrdinalIgnoreCase)) {
+                    entry = pair.Value;
                     return true;
                 }
             }
@@ -44,17 +44,17 @@ namespace SelvoRo.Audio {
             Cache.Clear();
             _ids = new List<string>(Count);
             
-            foreach (var comp in GetValue) {
-                if (comp.IsNull()) {
+            foreach (var audioEvent in GetValue) {
+                if (audioEvent.IsNull()) {
                     Debug.LogError(name + " has a null entry", this);
                     continue;
                 }
 
                 // The prefix is removed wherever it occurs in the name, not only at the start, and
                 // then the ".audioEvent" suffix is stripped.
-                var id = (string.IsNullOrEmpty(_prefix) ? comp.name : comp.name.Replace(_prefix, string.Empty)).Replace(".audioEvent", string.Empty);
+                var id = (string.IsNullOrEmpty(_prefix) ? audioEvent.name : audioEvent.name.Replace(_prefix, string.Empty)).Replace(".audioEvent", string.Empty);
                 // When two assets produce the same id, the later one wins.
-                Cache[id] = comp;
+                Cache[id] = audioEvent;
                 _ids.Add(id);
             }
         }

@@ -23,14 +23,14 @@ namespace SelvoRo.Audio
                 _audioPlayer.ClearAudioInstances();
             }
 
-            AudioEvent event_ = _musicToStart;
+            AudioEvent music = _musicToStart;
             // A provider event that is found overrides _musicToStart; without a provider, or when
             // it has none, the serialized event is used.
-            if (_provider.IsNotNull() && _provider.TryGetEvent(out AudioEvent event_2))
+            if (_provider.IsNotNull() && _provider.TryGetEvent(out AudioEvent providedMusic))
             {
-                event_ = event_2;
+                music = providedMusic;
             }
-            _audioPlayer.PlayMusic(event_, true);
+            _audioPlayer.PlayMusic(music, true);
             yield break;
         }
     }
