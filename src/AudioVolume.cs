@@ -46,15 +46,13 @@ namespace SelvoRo.Audio
 
 		public override float GetVolume()
 		{
-			var volume = 0f;
-			Bus.getVolume(out volume);
+			Bus.getVolume(out var volume);
 			return volume;
 		}
 
 		public override bool GetMute()
 		{
-			var mute = false;
-			Bus.getMute(out mute);
+			Bus.getMute(out var mute);
 			return mute;
 		}
 		
@@ -100,8 +98,7 @@ namespace SelvoRo.Audio
 
 		public override float GetVolume()
 		{
-			var volume = 0f;
-			VCA.getVolume(out volume);
+			VCA.getVolume(out var volume);
 			return volume;
 		}
 

@@ -110,9 +110,7 @@ namespace SelvoRo.Audio
 			
 			foreach (var parameter in parameters)
 			{
-				var parameterName = (string) parameter.name;
-
-				if (parameterValues.TryGetValue(parameterName, out var value))
+				if (parameterValues.TryGetValue(parameter.name, out var value))
 				{
 					eventInstance.setParameterByID(parameter.id, value);
 				}

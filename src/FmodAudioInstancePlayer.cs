@@ -39,7 +39,7 @@ namespace SelvoRo.Audio
 
 		public IEnumerator PlayRoutine(SAudioContext audioContext)
 		{
-			if (!audioContext.IsValid(out var eventReference))
+			if (!audioContext.IsValid(out _))
 				yield break;
 
 			PlayEvent(audioContext);
